@@ -1,0 +1,8 @@
+namespace UI.Desktop
+{
+    using System.Windows;
+
+    public partial class App : Application
+    {
+    }
+}
