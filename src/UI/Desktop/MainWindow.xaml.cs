@@ -75,7 +75,7 @@ namespace UI.Desktop
 			using (var dialog = new SaveFileDialog())
 			{
 				dialog.Filter = "web.config (*.config)|*.config";
-				if (dialog.ShowDialog() == DialogResult.OK)
+				if (dialog.ShowDialog() == System.Windows.Forms.DialogResult.OK)
 				{
 					var path = dialog.FileName;
 					TextBox1.Text = path;

@@ -33,37 +33,37 @@ namespace WebConfigEditor.UI.Desktop
             // strings. A version outside this list loads nothing and leaves xmlDoc empty.
             if (versionNumber == version61) 
             {
-               xmlDoc.LoadXml(Resources.v6_1_webconfig);
+               xmlDoc.LoadXml(Properties.Resources.v6_1_webconfig);
             }
 
             if (versionNumber == version610)
             {
-               xmlDoc.LoadXml(Resources.v6_1_0_1webconfig);
+               xmlDoc.LoadXml(Properties.Resources.v6_1_0_1webconfig);
             }
 
             if (versionNumber == version62)
             {
-               xmlDoc.LoadXml(Resources.v6_2webconfig);
+               xmlDoc.LoadXml(Properties.Resources.v6_2webconfig);
             }
 
             if (versionNumber == version6203)
             {
-               xmlDoc.LoadXml(Resources.v6_2_0_3_webconfig);
+               xmlDoc.LoadXml(Properties.Resources.v6_2_0_3_webconfig);
             }
 
             if (versionNumber == version6205)
             {
-                xmlDoc.LoadXml(Resources.v6_2_0_5_webconfig);
+                xmlDoc.LoadXml(Properties.Resources.v6_2_0_5_webconfig);
             }
 
             if (versionNumber == version63)
             {
-               xmlDoc.LoadXml(Resources.v6_3_webconfig);
+               xmlDoc.LoadXml(Properties.Resources.v6_3_webconfig);
             }
 
             if (versionNumber == version64)
             {
-                xmlDoc.LoadXml(Resources.v6_4_webconfig);
+                xmlDoc.LoadXml(Properties.Resources.v6_4_webconfig);
             }
 
             // This is null when no template was loaded, and InsertBefore below then inserts the
@@ -133,27 +133,27 @@ namespace WebConfigEditor.UI.Desktop
 
             if (versionNumber == version61)
             {
-                xmlDoc.LoadXml(Resources.v6_1_api_webconfig);
+                xmlDoc.LoadXml(Properties.Resources.v6_1_api_webconfig);
             }
 
             if (versionNumber == version62)
             {
-                xmlDoc.LoadXml(Resources.v6_2_api_webconfig);
+                xmlDoc.LoadXml(Properties.Resources.v6_2_api_webconfig);
             }
 
             if (versionNumber == version6203)
             {
-                xmlDoc.LoadXml(Resources.v6_2_0_3_api_webconfig);
+                xmlDoc.LoadXml(Properties.Resources.v6_2_0_3_api_webconfig);
             }
 
             if (versionNumber == version63)
             {
-                xmlDoc.LoadXml(Resources.v6_3_api_webconfig);
+                xmlDoc.LoadXml(Properties.Resources.v6_3_api_webconfig);
             }
 
             if (versionNumber == version64)
             {
-                xmlDoc.LoadXml(Resources.v6_4_api_webconfig);
+                xmlDoc.LoadXml(Properties.Resources.v6_4_api_webconfig);
             }
 
             XmlComment siteCreationComment;
