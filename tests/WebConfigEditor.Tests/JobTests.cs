@@ -38,7 +38,7 @@ namespace WebConfigEditor.Tests
             return path;
         }
 
-        // The report with its dot and space fillers folded to "=", one line after another, split by "|".
+        // The report with its dot and space fillers folded to "=", its lines joined by "|".
         private string Summary(string path)
         {
             return Regex.Replace(Read(path), @"\.{3,}|: +", "=").Replace(Environment.NewLine, "|");
