@@ -103,7 +103,7 @@ namespace UI.Desktop
 				var xDoc = new XmlDocument();
 				xDoc.Load(webConfig);
 
-				var apiCustomService = xDoc.SelectSingleNode("/configuration/system.serviceModel/services/service[@name='NorriRel.Web.WCF.ArcherRESTService']");
+				var apiCustomService = xDoc.SelectSingleNode("/configuration/system.serviceModel/services/service[@name='ArcherTech.Web.WCF.ArcherRESTService']");
 				var apiSSL = xDoc.SelectSingleNode("//configuration/system.serviceModel/behaviors/serviceBehaviors/behavior/serviceMetadata [@httpsGetEnabled = \"false\"]");
 				var apiSSO = xDoc.SelectSingleNode("//configuration/location/system.web/authorization");
 				var apiHSTS = xDoc.SelectSingleNode("//configuration/system.webServer/httpProtocol/customHeaders/add [@name = \"Strict-Transport-Security\"]");
