@@ -12,10 +12,12 @@ namespace WebConfigEditor.Tests
     public class JobTests : IDisposable
     {
         private readonly string _dir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+        private readonly string _path;
 
         public JobTests()
         {
             Directory.CreateDirectory(_dir);
+            _path = Path.Combine(_dir, "web.config");
         }
 
         public void Dispose()
@@ -33,9 +35,8 @@ namespace WebConfigEditor.Tests
 
         private string Write(string content)
         {
-            var path = Path.Combine(_dir, "web.config");
-            File.WriteAllText(path, content);
-            return path;
+            File.WriteAllText(_path, content);
+            return _path;
         }
 
         // The report with its dot and space fillers folded to "=", its lines joined by "|".
@@ -60,16 +61,14 @@ namespace WebConfigEditor.Tests
 
         private string CreateWebsite(bool ssl, bool sso, bool hsts, string version)
         {
-            var path = Path.Combine(_dir, "web.config");
-            new WebConfigWriter().LoadConfig(path, ssl, sso, hsts, version);
-            return path;
+            new WebConfigWriter().LoadConfig(_path, ssl, sso, hsts, version);
+            return _path;
         }
 
         private string CreateApi(bool ssl, string version)
         {
-            var path = Path.Combine(_dir, "web.config");
-            new WebConfigWriter().LoadAPIConfig(path, ssl, version);
-            return path;
+            new WebConfigWriter().LoadAPIConfig(_path, ssl, version);
+            return _path;
         }
 
         // Job 1. The plain template gets no headers: LoadConfig stamps it "HSTS: False" whatever is chosen.
