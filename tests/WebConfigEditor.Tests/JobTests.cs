@@ -109,6 +109,26 @@ namespace WebConfigEditor.Tests
             Assert.DoesNotContain("default.aspx", File.ReadAllText(path));
         }
 
+        // Job 4 on a file whose streaming binding comes first: each transport stays in its own binding.
+        [Theory]
+        [InlineData(true, false, "Anonymous", "SSL", "Anonymous SSL")]
+        [InlineData(false, true, "Windows", "No SSL", "Windows No SSL")]
+        [InlineData(true, true, "Windows", "SSL", "Windows SSL")]
+        [InlineData(false, false, "Anonymous", "No SSL", "Anonymous No SSL")]
+        public void UpdateWebsiteWithTheStreamingBindingFirst(bool ssl, bool sso, string auth, string metadata, string bindings)
+        {
+            var path = CreateWebsite(false, false, false, "6.4");
+            var doc = new XmlDocument();
+            doc.Load(path);
+            var streaming = doc.SelectSingleNode("//binding[@name='binaryHttpBindingStreaming']");
+            streaming.ParentNode.PrependChild(streaming);
+            doc.Save(path);
+
+            new WebConfigWriter().editExistingWebConfig(path, ssl, sso, false);
+
+            Assert.Equal(Website(auth, metadata, bindings, "No HSTS"), Summary(path));
+        }
+
         // Job 5: the transports keep the sizes that the file had, whatever they are.
         [Fact]
         public void UpdateApiSwitchesSslAndKeepsTheTransportSizes()

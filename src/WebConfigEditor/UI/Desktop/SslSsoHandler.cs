@@ -719,7 +719,7 @@ namespace WebConfigEditor.UI.Desktop {
             XmlNode node4 = existingConfigFile.SelectSingleNode("//configuration/system.serviceModel/bindings/webHttpBinding/binding");
             XmlNode node6 = existingConfigFile.SelectSingleNode("//configuration/system.serviceModel/bindings/customBinding/binding/httpsTransport");
             XmlNode node5 = existingConfigFile.SelectSingleNode("//configuration/system.serviceModel/bindings/customBinding/binding/httpTransport");
-            XmlNode node7 = existingConfigFile.SelectSingleNode("//configuration/system.serviceModel/bindings/customBinding/binding");
+            XmlNode node7 = existingConfigFile.SelectSingleNode("//configuration/system.serviceModel/bindings/customBinding/binding[@name=\"binaryHttpBinding\"]");
             XmlNode node8 = existingConfigFile.SelectSingleNode("//configuration/system.serviceModel/bindings/webHttpBinding/binding/binaryMessageEncoding");
             XmlNode node5a = existingConfigFile.SelectSingleNode("//configuration/system.serviceModel/bindings/customBinding/binding[@name=\"binaryHttpBindingStreaming\"]");
             XmlNode node9 = existingConfigFile.SelectSingleNode("//configuration/location/system.web/webServices");
@@ -834,8 +834,8 @@ namespace WebConfigEditor.UI.Desktop {
                 transport6.SetAttribute("maxReceivedMessageSize", maxReceivedMessageSize6);
                 transport6.SetAttribute("maxBufferSize", maxBufferSize6);
 
-                // node7 is the first customBinding binding, not necessarily binaryHttpBinding,
-                // where the old transport was removed from.
+                // node7 is binaryHttpBinding, the binding that the old transport was removed
+                // from.
                 node7.InsertBefore(transport6, node8);
             }
             else if (node17 != null) { //if the https binding is not present, remove the httpbinding (if present)
@@ -892,11 +892,11 @@ namespace WebConfigEditor.UI.Desktop {
 
             XmlNode node1 = existingConfigFile.SelectSingleNode("//configuration/location/system.web/authentication[@mode=\"None\"]");
             XmlNode node2 = existingConfigFile.SelectSingleNode("//configuration/location/system.web/trace");
-            XmlNode node3 = existingConfigFile.SelectSingleNode("//configuration/system.serviceModel/bindings/customBinding/binding/binaryMessageEncoding");
+            XmlNode node3 = existingConfigFile.SelectSingleNode("//configuration/system.serviceModel/bindings/customBinding/binding[@name=\"binaryHttpBinding\"]/binaryMessageEncoding");
             XmlNode node4 = existingConfigFile.SelectSingleNode("//configuration/system.serviceModel");
             XmlNode node5 = existingConfigFile.SelectSingleNode("//configuration");
             XmlNode node6 = existingConfigFile.SelectSingleNode("//configuration/system.serviceModel/bindings/webHttpBinding/binding");
-            XmlNode node7 = existingConfigFile.SelectSingleNode("//configuration/system.serviceModel/bindings/customBinding/binding");
+            XmlNode node7 = existingConfigFile.SelectSingleNode("//configuration/system.serviceModel/bindings/customBinding/binding[@name=\"binaryHttpBinding\"]");
             XmlNode node8 = existingConfigFile.SelectSingleNode("//configuration/location/system.web");
             XmlNode node15 = existingConfigFile.SelectSingleNode("//configuration/system.serviceModel/bindings/webHttpBinding/binding/security");
             XmlNode node9 = existingConfigFile.SelectSingleNode("//configuration/location/system.web/authentication");
@@ -1010,7 +1010,7 @@ namespace WebConfigEditor.UI.Desktop {
                 transport10.SetAttribute("maxBufferSize", maxBufferSize10);
                 transport10.SetAttribute("authenticationScheme", "Negotiate");
 
-                // node3 is the binaryMessageEncoding of the first custom binding, and node7 is
+                // node3 is the binaryMessageEncoding of binaryHttpBinding, and node7 is
                 // that same binding. If the encoding is missing, the transport becomes the first
                 // child.
                 node7.InsertAfter(transport10, node3);
@@ -1126,7 +1126,7 @@ namespace WebConfigEditor.UI.Desktop {
             XmlNode node17 = existingConfigFile.SelectSingleNode("//configuration/location/system.web/authorization");
             XmlNode node20 = existingConfigFile.SelectSingleNode("//configuration/location[@path=\"default.aspx\"]");
 
-            XmlNode node6a = existingConfigFile.SelectSingleNode("//configuration/system.serviceModel/bindings/customBinding/binding");
+            XmlNode node6a = existingConfigFile.SelectSingleNode("//configuration/system.serviceModel/bindings/customBinding/binding[@name=\"binaryHttpBinding\"]");
             XmlNode node6b = existingConfigFile.SelectSingleNode("//configuration/system.serviceModel/bindings/customBinding/binding[@name=\"binaryHttpBindingStreaming\"]");
             XmlNode node16 = existingConfigFile.SelectSingleNode("//configuration/system.serviceModel/bindings/customBinding/binding[@name=\"binaryHttpBinding\"]");
             XmlNode node17a = existingConfigFile.SelectSingleNode("//configuration/system.serviceModel/bindings/customBinding/binding[@name=\"binaryHttpBinding\"]/httpTransport");
@@ -1184,7 +1184,7 @@ namespace WebConfigEditor.UI.Desktop {
                 transport2.SetAttribute("maxBufferSize", maxBufferSize13);
                 transport2.SetAttribute("authenticationScheme", "Negotiate");
 
-                // node6a is the first custom binding, and node13a is the webHttpBinding's
+                // node6a is binaryHttpBinding, and node13a is the webHttpBinding's
                 // encoding. If node13a is null, the transport is appended at the end.
                 node6a.InsertBefore(transport2, node13a);
             }
@@ -1333,7 +1333,7 @@ namespace WebConfigEditor.UI.Desktop {
             XmlNode node6 = existingConfigFile.SelectSingleNode("//serviceDebug[@httpHelpPageEnabled=\"true\"]");
             XmlNode node1a = existingConfigFile.SelectSingleNode("//configuration/system.serviceModel/bindings/webHttpBinding/binding/security");
             XmlNode node7 = existingConfigFile.SelectSingleNode("//configuration/system.serviceModel/bindings/webHttpBinding/binding");
-            XmlNode node8 = existingConfigFile.SelectSingleNode("//configuration/system.serviceModel/bindings/customBinding/binding");
+            XmlNode node8 = existingConfigFile.SelectSingleNode("//configuration/system.serviceModel/bindings/customBinding/binding[@name=\"binaryHttpBinding\"]");
             XmlNode node10 = existingConfigFile.SelectSingleNode("//configuration/system.serviceModel/bindings/customBinding/binding[@name=\"binaryHttpBindingStreaming\"]");
             XmlNode node12 = existingConfigFile.SelectSingleNode("//configuration/system.serviceModel/bindings/customBinding/binding[@name=\"binaryHttpBinding\"]");
             XmlNode node13 = existingConfigFile.SelectSingleNode("//configuration/system.serviceModel/bindings/customBinding/binding[@name=\"binaryHttpBinding\"]/httpsTransport");
@@ -1427,8 +1427,8 @@ namespace WebConfigEditor.UI.Desktop {
                 transport3.SetAttribute("maxReceivedMessageSize", maxReceivedMessageSize15);
                 transport3.SetAttribute("maxBufferSize", maxBufferSize15);
 
-                // The rebuilt transport goes into node8, the first custom binding. The old one was
-                // removed from binaryHttpBinding.
+                // The rebuilt transport goes back into node8, binaryHttpBinding, where the old one
+                // was removed from.
                 node8.InsertBefore(transport3, node8a);
             }
             else if (node13 != null) {
