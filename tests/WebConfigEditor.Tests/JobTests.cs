@@ -180,6 +180,24 @@ namespace WebConfigEditor.Tests
                 "|binaryHttpBinding=No SSL|binaryHttpBindingStreaming=Not detected", Summary(path));
         }
 
+        // Job 3: the webHttpBinding line for each form of its security element.
+        [Theory]
+        [InlineData(false, "<security mode=\"Transport\"><transport/></security>", "Unknown")]
+        [InlineData(false, "<security mode=\"None\"/>", "Anonymous No SSL")]
+        [InlineData(false, "<security mode=\"Message\"/>", "Unknown")]
+        [InlineData(false, "<security/>", "Anonymous No SSL")]
+        [InlineData(true, "<security/>", "No SSL")]
+        public void ReportGivesTheWebHttpBindingSecurity(bool api, string security, string expected)
+        {
+            var path = Write(
+                "<configuration><system.serviceModel>" +
+                (api ? "<services><service name=\"ArcherTech.Web.WCF.ArcherRESTService\"/></services>" : "") +
+                "<bindings><webHttpBinding><binding>" + security + "</binding></webHttpBinding></bindings>" +
+                "</system.serviceModel></configuration>");
+
+            Assert.Contains("|webHttpBinding=" + expected + "|", Summary(path));
+        }
+
         [Fact]
         public void NoPathAsksForAFile()
         {

@@ -68,8 +68,8 @@ namespace WebConfigEditor.UI.Desktop.Resources
                 stringValue += Environment.NewLine + metadata;
             }
 
-            // Any security element under any webHttpBinding binding counts as SSL. Its mode is
-            // read but never checked.
+            // A security element under any webHttpBinding binding counts as SSL unless its mode
+            // is None, which is also the mode when the attribute is missing.
             if (webHttpSslOn != null)
             {
 
@@ -85,10 +85,12 @@ namespace WebConfigEditor.UI.Desktop.Resources
 
                 else
                 {
-                    // This throws if the element has no mode attribute. The exception reaches the
-                    // view model's catch and shows up as the malformed-XML message.
-                    string secMode = webHttpSslOn.Attributes["mode"].Value;
+                    string secMode = webHttpSslOn.Attributes["mode"]?.Value ?? "None";
                     string rest_ssl = "webHttpBinding.................................................................SSL";
+                    if (secMode == "None")
+                    {
+                        rest_ssl = "webHttpBinding.................................................................No SSL";
+                    }
                     stringValue += Environment.NewLine + rest_ssl;
                 }
             }
@@ -237,9 +239,8 @@ namespace WebConfigEditor.UI.Desktop.Resources
                 stringValue += Environment.NewLine + authNotFound;
             }
 
-            // The https and http checks are independent, so a single element can produce two
-            // DefaultServiceBehavior lines. An element that has the node but neither attribute
-            // produces none.
+            // As in the API reader, the first match gives the one DefaultServiceBehavior line, so
+            // httpsGetEnabled wins over httpGetEnabled.
             if (metadataFound != null)
             {
                 if (httpsGetFalse != null)
@@ -253,8 +254,7 @@ namespace WebConfigEditor.UI.Desktop.Resources
                    string notes = "*NOTE* the value should be 'false' per ARCHER-44015";
                    stringValue += Environment.NewLine + httpsMetadataOn + Environment.NewLine + notes;
                 }
-
-                if (httpGetFalse != null)
+                else if (httpGetFalse != null)
                 {
                     string httpMetadataOff = "DefaultServiceBehavior....................................No SSL";
                     stringValue += Environment.NewLine + httpMetadataOff;
@@ -264,6 +264,11 @@ namespace WebConfigEditor.UI.Desktop.Resources
                     string httpMetadataOff = "DefaultServiceBehavior....................................No SSL*";
                     string notes = "*NOTE* the value should be 'false' per ARCHER-44015";
                     stringValue += Environment.NewLine + httpMetadataOff + Environment.NewLine + notes;
+                }
+                else
+                {
+                    string metadataNotFound = "DefaultServiceBehavior......................................Not detected";
+                    stringValue += Environment.NewLine + metadataNotFound;
                 }
             }
             else
@@ -286,18 +291,16 @@ namespace WebConfigEditor.UI.Desktop.Resources
 
                 else
                 {
-                    // This throws when mode is missing. A mode other than Transport or
-                    // TransportCredentialOnly adds no webHttpBinding line at all.
-                    string secMode = securityFound.Attributes["mode"].Value;
+                    // A missing mode is None, the default.
+                    string secMode = securityFound.Attributes["mode"]?.Value ?? "None";
 
                     if (secMode == "Transport")
                     {
                         // Transport mode without a transport child is reported as anonymous SSL.
                         if (transportFound != null)
                         {
-                            // This throws if the transport element lacks clientCredentialType. Any
-                            // value other than Windows is reported as Unknown.
-                            string clientCredType = transportFound.Attributes["clientCredentialType"].Value;
+                            // Any value other than Windows, or none, is reported as Unknown.
+                            string clientCredType = transportFound.Attributes["clientCredentialType"]?.Value;
 
                             if (clientCredType == "Windows")
                             {
@@ -322,6 +325,16 @@ namespace WebConfigEditor.UI.Desktop.Resources
                     {
                         string binary_sslWIN = "webHttpBinding..................................................Windows No SSL";
                         stringValue += Environment.NewLine + binary_sslWIN;
+                    }
+                    else if (secMode == "None")
+                    {
+                        string binary_sslNone = "webHttpBinding..................................................Anonymous No SSL";
+                        stringValue += Environment.NewLine + binary_sslNone;
+                    }
+                    else
+                    {
+                        string binary_sslUnknown = "webHttpBinding..................................................Unknown";
+                        stringValue += Environment.NewLine + binary_sslUnknown;
                     }
                 }
 
