@@ -198,6 +198,18 @@ namespace WebConfigEditor.Tests
             Assert.Contains("|webHttpBinding=" + expected + "|", Summary(path));
         }
 
+        // Job 3: the bound view reads Results again when it is told of the change.
+        [Fact]
+        public void ReadingTheReportAgainGivesTheSameReport()
+        {
+            var main = new MainViewModel();
+            main.SetReadResults(CreateApi(false, "6.4"));
+
+            var first = main.ReadResults.Results;
+            Assert.StartsWith("Type:", first);
+            Assert.Equal(first, main.ReadResults.Results);
+        }
+
         [Fact]
         public void NoPathAsksForAFile()
         {

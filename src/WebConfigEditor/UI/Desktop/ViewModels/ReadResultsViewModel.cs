@@ -1,12 +1,12 @@
 namespace WebConfigEditor.UI.Desktop.ViewModels
 {
+    using System;
     using System.IO;
     using System.Xml;
     using WebConfigEditor.UI.Desktop.Resources;
 
     /// <summary>
-    /// Read-report view model. Results first holds a file path, and reading it replaces that path
-    /// with report text.
+    /// Read-report view model. Results holds a file path, and reading it builds the report text.
     /// </summary>
     public class ReadResultsViewModel : ObservableObject
     {
@@ -14,19 +14,19 @@ namespace WebConfigEditor.UI.Desktop.ViewModels
 
         public string Results
         {
-            // The getter overwrites _results with the report, so a second read tries to load the
-            // report text as a path. That load fails and falls into the malformed-XML message.
+            // The getter keeps the path in _results, so every read builds the same report.
             get
             {
                 if (!string.IsNullOrEmpty(_results))
                 {
-                    // These two values are never used.
-                    string fullPath = Path.GetFullPath(_results);
-                    string fileExtension = Path.GetExtension(_results);
-                    XmlDocument xmlDoc = new XmlDocument();
-                    
+                    string report;
                     try
                     {
+                        // These two values are never used.
+                        string fullPath = Path.GetFullPath(_results);
+                        string fileExtension = Path.GetExtension(_results);
+                        XmlDocument xmlDoc = new XmlDocument();
+
                         xmlDoc.Load(_results);
 
                         // The presence of this REST service node is the only test for whether the
@@ -37,19 +37,23 @@ namespace WebConfigEditor.UI.Desktop.ViewModels
 
                         if (apiNode != null)
                         {
-                          _results = readExisting.ReadExistingAPIConfig(xmlDoc);
+                          report = readExisting.ReadExistingAPIConfig(xmlDoc);
                         }
                         else
                         {
-                          _results = readExisting.ReadExistingWebsiteConfig(xmlDoc);
+                          report = readExisting.ReadExistingWebsiteConfig(xmlDoc);
                         }
                     }
-                    catch
+                    catch (XmlException)
                     {
-                        _results = "Web.config file is not well-formed XML.";
+                        report = "Web.config file is not well-formed XML.";
+                    }
+                    catch (Exception exception)
+                    {
+                        report = exception.Message;
                     }
 
-                    return _results;
+                    return report;
                 }
                 else
                 {
