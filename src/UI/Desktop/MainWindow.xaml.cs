@@ -97,8 +97,7 @@ namespace UI.Desktop
 					TextBox2.Text = path;
 				}
 				// This also runs when the dialog is cancelled, using whatever path the box already
-				// holds. Any failure, including an empty path, is swallowed and leaves the form
-				// unchanged.
+				// holds. A failure leaves the form unchanged, and is shown unless the box is empty.
 				var webConfig = Path.GetFullPath(TextBox2.Text);
 				var xDoc = new XmlDocument();
 				xDoc.Load(webConfig);
@@ -143,9 +142,12 @@ namespace UI.Desktop
 				_main.SetReadResults(webConfig);
 				Expander.IsExpanded = true;
 			}
-			catch
+			catch (Exception exception)
 			{
-                //ignored
+				if (!string.IsNullOrWhiteSpace(TextBox2.Text))
+				{
+					MessageBox.Show("Unable to read web.config file. " + exception.Message);
+				}
 			}
 		}
 
@@ -200,13 +202,22 @@ namespace UI.Desktop
 					File.Delete(fullPath);
 				}
 
-				if (apiTypeButton.IsChecked == true)
+				try
 				{
-					writer.LoadAPIConfig(webConfig, httpsType, version);
+					if (apiTypeButton.IsChecked == true)
+					{
+						writer.LoadAPIConfig(webConfig, httpsType, version);
+					}
+					else
+					{
+						writer.LoadConfig(webConfig, httpsType, websiteType, hstsType, version);
+					}
 				}
-				else
+				catch (Exception exception)
 				{
-					writer.LoadConfig(webConfig, httpsType, websiteType, hstsType, version);
+					// An API version with no API template leaves nothing to save, and Save throws.
+					MessageBox.Show("Unable to create web.config file. " + exception.Message);
+					return;
 				}
 				timeStamp.Text = createResult + DateTime.Now;
 			}
@@ -235,8 +246,16 @@ namespace UI.Desktop
 						if (backupExising.IsChecked == true)
 						{
 							// The backup is taken before the file is loaded or edited, so it holds
-							// the unmodified content.
-							writer.copyXmlDocument(webConfig);
+							// the unmodified content. Without it, nothing is edited.
+							try
+							{
+								writer.copyXmlDocument(webConfig);
+							}
+							catch (Exception exception)
+							{
+								MessageBox.Show("Unable to back up existing web.config file. " + exception.Message);
+								return;
+							}
 						}
 						try
 						{

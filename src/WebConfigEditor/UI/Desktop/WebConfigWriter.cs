@@ -187,7 +187,7 @@ namespace WebConfigEditor.UI.Desktop
             }
             catch
             {
-                return;
+                throw;
             }
 
             if (ssl == true && sso == false)
@@ -217,7 +217,7 @@ namespace WebConfigEditor.UI.Desktop
 
         /// <summary>
         /// API counterpart of editExistingWebConfig. It has no SSO or HSTS options, and load
-        /// failures are swallowed the same way.
+        /// failures are passed on to the caller the same way.
         /// </summary>
         public void editExistingAPIWebConfig(string filePath, bool ssl)
         {
@@ -229,7 +229,7 @@ namespace WebConfigEditor.UI.Desktop
             }
             catch
             {
-                return;
+                throw;
             }
 
             if (ssl == true)
