@@ -18,7 +18,6 @@ namespace UI.Desktop
 	public partial class MainWindow
 	{
 		private readonly MainViewModel _main = new MainViewModel();
-		private GridLength _rememberWidth = GridLength.Auto;
 
 		public MainWindow()
 		{
@@ -77,8 +76,7 @@ namespace UI.Desktop
 				dialog.Filter = "web.config (*.config)|*.config";
 				if (dialog.ShowDialog() == System.Windows.Forms.DialogResult.OK)
 				{
-					var path = dialog.FileName;
-					TextBox1.Text = path;
+					TextBox1.Text = dialog.FileName;
 				}
 			}
 		}
@@ -93,8 +91,7 @@ namespace UI.Desktop
 				};
 				if (openFileDialog.ShowDialog() == true)
 				{
-					var path = openFileDialog.FileName;
-					TextBox2.Text = path;
+					TextBox2.Text = openFileDialog.FileName;
 				}
 				// This also runs when the dialog is cancelled, using whatever path the box already
 				// holds. A failure leaves the form unchanged, and is shown unless the box is empty.
@@ -103,9 +100,9 @@ namespace UI.Desktop
 				xDoc.Load(webConfig);
 
 				var apiCustomService = xDoc.SelectSingleNode("/configuration/system.serviceModel/services/service[@name='ArcherTech.Web.WCF.ArcherRESTService']");
-				var apiSSL = xDoc.SelectSingleNode("//configuration/system.serviceModel/behaviors/serviceBehaviors/behavior/serviceMetadata [@httpsGetEnabled = \"false\"]");
-				var apiSSO = xDoc.SelectSingleNode("//configuration/location/system.web/authorization");
-				var apiHSTS = xDoc.SelectSingleNode("//configuration/system.webServer/httpProtocol/customHeaders/add [@name = \"Strict-Transport-Security\"]");
+				var sslFound = xDoc.SelectSingleNode("//configuration/system.serviceModel/behaviors/serviceBehaviors/behavior/serviceMetadata [@httpsGetEnabled = \"false\"]");
+				var ssoFound = xDoc.SelectSingleNode("//configuration/location/system.web/authorization");
+				var hstsFound = xDoc.SelectSingleNode("//configuration/system.webServer/httpProtocol/customHeaders/add [@name = \"Strict-Transport-Security\"]");
 
 				// Only the detected type stays selectable. Switching back to "Create new"
 				// re-enables both type buttons.
@@ -119,19 +116,19 @@ namespace UI.Desktop
 					websiteTypeButton.IsChecked = true;
 					apiTypeButton.IsEnabled = false;
 				}
-				if (apiSSL != null)
+				if (sslFound != null)
 				{
 					SSLYesRadioButton.IsChecked = true;
 				}
 				else
 					SSLNoRadioButton.IsChecked = true;
-				if (apiSSO != null)
+				if (ssoFound != null)
 				{
 					SSOYesRadioButton.IsChecked = true;
 				}
 				else
 					SSONoRadioButton.IsChecked = true;
-				if (apiHSTS != null)
+				if (hstsFound != null)
 				{
 					HstsYesRadioButton.IsChecked = true;
 				}
@@ -153,13 +150,10 @@ namespace UI.Desktop
 
 		private void CreateButton_OnClick(object sender, RoutedEventArgs e)
 		{
-			var xDoc = new XmlDocument();
-			var websiteType = false;
+			var ssoType = false;
 			var httpsType = false;
 			var hstsType = false;
-			string version = null;
-			
-			version = VersionComboBox.SelectionBoxItem.ToString();
+			var version = VersionComboBox.SelectionBoxItem.ToString();
 			
 			if (SSLYesRadioButton.IsChecked == true)
 			{
@@ -167,7 +161,7 @@ namespace UI.Desktop
 			}
 			if (SSOYesRadioButton.IsChecked == true)
 			{
-				websiteType = true;
+				ssoType = true;
 			}
 			if (HstsYesRadioButton.IsChecked == true)
 			{
@@ -210,7 +204,7 @@ namespace UI.Desktop
 					}
 					else
 					{
-						writer.LoadConfig(webConfig, httpsType, websiteType, hstsType, version);
+						writer.LoadConfig(webConfig, httpsType, ssoType, hstsType, version);
 					}
 				}
 				catch (Exception exception)
@@ -274,7 +268,7 @@ namespace UI.Desktop
 							// HTTPS setting alone.
 							if (websiteTypeButton.IsChecked == true)
 							{
-								writer.editExistingWebConfig(webConfig, httpsType, websiteType, hstsType);
+								writer.editExistingWebConfig(webConfig, httpsType, ssoType, hstsType);
 							}
 
 							if (apiTypeButton.IsChecked == true)
