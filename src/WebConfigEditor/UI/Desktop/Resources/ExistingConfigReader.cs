@@ -154,7 +154,7 @@ namespace WebConfigEditor.UI.Desktop.Resources
             XmlNode metadataFound = webConfig.SelectSingleNode("//configuration/system.serviceModel/behaviors/serviceBehaviors/behavior/serviceMetadata");
             XmlNode metadataSearch = webConfig.SelectSingleNode("//configuration/system.serviceModel/behaviors/serviceBehaviors/behavior/serviceMetadata");
             XmlNode httpsGetFalse = webConfig.SelectSingleNode("//configuration/system.serviceModel/behaviors/serviceBehaviors/behavior/serviceMetadata[@httpsGetEnabled=\"false\"]");
-            XmlNode httpsGetnTrue = webConfig.SelectSingleNode("//configuration/system.serviceModel/behaviors/serviceBehaviors/behavior/serviceMetadata[@httpsGetEnabled=\"true\"]");
+            XmlNode httpsGetTrue = webConfig.SelectSingleNode("//configuration/system.serviceModel/behaviors/serviceBehaviors/behavior/serviceMetadata[@httpsGetEnabled=\"true\"]");
             XmlNode httpGetFalse = webConfig.SelectSingleNode("//configuration/system.serviceModel/behaviors/serviceBehaviors/behavior/serviceMetadata[@httpGetEnabled=\"false\"]");
             XmlNode httpGetTrue = webConfig.SelectSingleNode("//configuration/system.serviceModel/behaviors/serviceBehaviors/behavior/serviceMetadata[@httpGetEnabled=\"true\"]");
 
@@ -230,13 +230,13 @@ namespace WebConfigEditor.UI.Desktop.Resources
 
             if (webSsoFound != null)
             {
-                string websiteAuthAnon = "Windows SSO......................................................Windows";
-                stringValue += Environment.NewLine + websiteAuthAnon;
+                string websiteSsoWin = "Windows SSO......................................................Windows";
+                stringValue += Environment.NewLine + websiteSsoWin;
             }
             else
             {
-                string authNotFound = "Windows SSO......................................................Anonymous";
-                stringValue += Environment.NewLine + authNotFound;
+                string websiteSsoAnon = "Windows SSO......................................................Anonymous";
+                stringValue += Environment.NewLine + websiteSsoAnon;
             }
 
             // As in the API reader, the first match gives the one DefaultServiceBehavior line, so
@@ -248,7 +248,7 @@ namespace WebConfigEditor.UI.Desktop.Resources
                    string httpsMetadataOn = "DefaultServiceBehavior....................................SSL";
                    stringValue += Environment.NewLine + httpsMetadataOn;
                 }
-                else if (httpsGetnTrue != null)
+                else if (httpsGetTrue != null)
                 {
                    string httpsMetadataOn = "DefaultServiceBehavior....................................SSL*";
                    string notes = "*NOTE* the value should be 'false' per ARCHER-44015";
@@ -304,45 +304,45 @@ namespace WebConfigEditor.UI.Desktop.Resources
 
                             if (clientCredType == "Windows")
                             {
-                                string binary_sslWIN = "webHttpBinding..................................................Windows SSL";
-                                stringValue += Environment.NewLine + binary_sslWIN;
+                                string rest_sslWin = "webHttpBinding..................................................Windows SSL";
+                                stringValue += Environment.NewLine + rest_sslWin;
                             }
                             else
                             {
-                                string binary_sslWIN = "webHttpBinding..................................................Unknown";
-                                stringValue += Environment.NewLine + binary_sslWIN;
+                                string rest_sslUnknown = "webHttpBinding..................................................Unknown";
+                                stringValue += Environment.NewLine + rest_sslUnknown;
                             }
 
                         }
                         else
                         {
-                            string binary_sslANON = "webHttpBinding..................................................Anonymous SSL";
-                            stringValue += Environment.NewLine + binary_sslANON;
+                            string rest_sslAnon = "webHttpBinding..................................................Anonymous SSL";
+                            stringValue += Environment.NewLine + rest_sslAnon;
                         }
 
                     }
                     else if (secMode == "TransportCredentialOnly")
                     {
-                        string binary_sslWIN = "webHttpBinding..................................................Windows No SSL";
-                        stringValue += Environment.NewLine + binary_sslWIN;
+                        string rest_sslOffWin = "webHttpBinding..................................................Windows No SSL";
+                        stringValue += Environment.NewLine + rest_sslOffWin;
                     }
                     else if (secMode == "None")
                     {
-                        string binary_sslNone = "webHttpBinding..................................................Anonymous No SSL";
-                        stringValue += Environment.NewLine + binary_sslNone;
+                        string rest_sslOffAnon = "webHttpBinding..................................................Anonymous No SSL";
+                        stringValue += Environment.NewLine + rest_sslOffAnon;
                     }
                     else
                     {
-                        string binary_sslUnknown = "webHttpBinding..................................................Unknown";
-                        stringValue += Environment.NewLine + binary_sslUnknown;
+                        string rest_sslUnknown = "webHttpBinding..................................................Unknown";
+                        stringValue += Environment.NewLine + rest_sslUnknown;
                     }
                 }
 
             }
             else
             {
-                string binary_sslNotFound = "webHttpBinding..................................................Anonymous No SSL";
-                stringValue += Environment.NewLine + binary_sslNotFound;
+                string rest_sslNotFound = "webHttpBinding..................................................Anonymous No SSL";
+                stringValue += Environment.NewLine + rest_sslNotFound;
             }
 
             // Windows versus anonymous is decided by the authenticationScheme being exactly
