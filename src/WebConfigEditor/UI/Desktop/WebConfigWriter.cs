@@ -17,9 +17,6 @@ namespace WebConfigEditor.UI.Desktop
         // Creates a new Web.Config file if one does not already exist. Will overwrite an existing file if one is present
         public void LoadConfig(string saveToPath, bool ssl, bool sso, bool hsts, string versionNumber)
         {
-            // The later delete and the final save use two different variables, so both must keep
-            // pointing at the same file.
-            string path = saveToPath;
             string version61 = "6.1";
             string version610 = "6.1.0.1";
             string version62 = "6.2";
@@ -108,9 +105,9 @@ namespace WebConfigEditor.UI.Desktop
 
             // Any existing file is deleted first, so if Save then fails the old file is gone
             // rather than kept.
-            if (File.Exists(path))
+            if (File.Exists(saveToPath))
             {
-                File.Delete(path);
+                File.Delete(saveToPath);
             }
 
             xmlDoc.Save(saveToPath);
@@ -250,27 +247,25 @@ namespace WebConfigEditor.UI.Desktop
         /// </summary>
         public void copyXmlDocument(string existingFile)
         {
-            string _path = existingFile;
-            // _path equals existingFile, so this branch copies a missing file onto itself. Only
-            // the else branch produces a backup.
-            if (!File.Exists(_path))
-                File.Copy(existingFile, _path);
+            // This branch copies a missing file onto itself. Only the else branch produces a
+            // backup.
+            if (!File.Exists(existingFile))
+                File.Copy(existingFile, existingFile);
             else
             {
-                int _fileNo = 1;
-                // The loop always breaks after one pass, and _fileNo is never used.
+                // The loop always breaks after one pass.
                 while (true)
                 {
                     var now = DateTime.Now.ToString("yyyyMMddHHmmss");
-                    var _file = Path.Combine(Path.GetDirectoryName(_path), Path.GetFileNameWithoutExtension(_path) + "." + now + Path.GetExtension(_path));
-                    if (!File.Exists(_file))
+                    var backupFile = Path.Combine(Path.GetDirectoryName(existingFile), Path.GetFileNameWithoutExtension(existingFile) + "." + now + Path.GetExtension(existingFile));
+                    if (!File.Exists(backupFile))
                     {
-                        File.Copy(existingFile, _file);
+                        File.Copy(existingFile, backupFile);
                     }
                     else
                     {
-                        File.Delete(_file);
-                        File.Copy(existingFile, _file);
+                        File.Delete(backupFile);
+                        File.Copy(existingFile, backupFile);
                     }
                     break;
                 }
