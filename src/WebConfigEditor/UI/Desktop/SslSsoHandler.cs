@@ -33,17 +33,17 @@ namespace WebConfigEditor.UI.Desktop {
 
             String windowsUserID = (WindowsIdentity.GetCurrent().Name);
             String currentTime = (DateTime.Now.ToString());
-            string pstTime;
+            string localTime;
             // Formatting Now and parsing it back both use the current culture, so the round trip
             // only drops the fractional seconds. The output is always 19 characters wide with a
             // 24-hour clock.
             DateTime convertedTime = Convert.ToDateTime(currentTime);
-            pstTime = convertedTime.ToString("yyyy-MM-dd HH:mm:ss");
+            localTime = convertedTime.ToString("yyyy-MM-dd HH:mm:ss");
 
             // These ifs compare exact strings, so at most one of them matches and at most one
             // comment is added per call.
             if (versionNumber == "6.1") {
-                comments = configFile.CreateComment("  Created by Web.Config Editor v3.0 - " + pstTime +
+                comments = configFile.CreateComment("  Created by Web.Config Editor v3.0 - " + localTime +
                 "   User: " + windowsUserID + "   Archer Version: 6.1" +
                 "   Type: API   SSL: True  ");
 
@@ -54,7 +54,7 @@ namespace WebConfigEditor.UI.Desktop {
             }
 
             if (versionNumber == "6.2") {
-                comments = configFile.CreateComment("  Created by Web.Config Editor v3.0 - " + pstTime +
+                comments = configFile.CreateComment("  Created by Web.Config Editor v3.0 - " + localTime +
                 "   User: " + windowsUserID + "   Archer Version: 6.2" +
                 "   Type: API   SSL: True  ");
 
@@ -62,7 +62,7 @@ namespace WebConfigEditor.UI.Desktop {
             }
 
             if (versionNumber == "6.2.0.3") {
-                comments = configFile.CreateComment("  Created by Web.Config Editor v3.0 - " + pstTime +
+                comments = configFile.CreateComment("  Created by Web.Config Editor v3.0 - " + localTime +
                 "   User: " + windowsUserID + "   Archer Version: 6.2.0.3" +
                 "   Type: API   SSL: True  ");
 
@@ -70,7 +70,7 @@ namespace WebConfigEditor.UI.Desktop {
             }
 
             if (versionNumber == "6.3") {
-                comments = configFile.CreateComment("  Created by Web.Config Editor v3.0 - " + pstTime +
+                comments = configFile.CreateComment("  Created by Web.Config Editor v3.0 - " + localTime +
                 "   User: " + windowsUserID + "   Archer Version: 6.3" +
                 "   Type: API   SSL: True  ");
 
@@ -143,21 +143,21 @@ namespace WebConfigEditor.UI.Desktop {
 
             String windowsUserID = (WindowsIdentity.GetCurrent().Name);
             String currentTime = (DateTime.Now.ToString());
-            string pstTime;
+            string localTime;
             DateTime convertedTime = Convert.ToDateTime(currentTime);
-            pstTime = convertedTime.ToString("yyyy-MM-dd HH:mm:ss");
+            localTime = convertedTime.ToString("yyyy-MM-dd HH:mm:ss");
 
             // The headers are added before the stamp is inserted, but both steps work on the same
             // document, so their order does not matter.
             if (hsts) {
-                comments = configFile.CreateComment("  Created by Web.Config Editor v3.0 - " + pstTime +
+                comments = configFile.CreateComment("  Created by Web.Config Editor v3.0 - " + localTime +
                  "   User: " + windowsUserID + "   Version Number: " + versionNumber +
                 "   Type: Website   SSO: False   SSL: True   HSTS: True  ");
                 hstsAdd_Handler(configFile); //add in HSTS header nodes & values
             }
 
             else {
-                comments = configFile.CreateComment("  Created by Web.Config Editor v3.0 - " + pstTime +
+                comments = configFile.CreateComment("  Created by Web.Config Editor v3.0 - " + localTime +
                  "   User: " + windowsUserID + "   Version Number: " + versionNumber +
                 "   Type: Website   SSO: False   SSL: True   HSTS: False  ");
             }
@@ -225,18 +225,18 @@ namespace WebConfigEditor.UI.Desktop {
 
             String windowsUserID = (WindowsIdentity.GetCurrent().Name);
             String currentTime = (DateTime.Now.ToString());
-            string pstTime;
+            string localTime;
             DateTime convertedTime = Convert.ToDateTime(currentTime);
-            pstTime = convertedTime.ToString("yyyy-MM-dd HH:mm:ss");
+            localTime = convertedTime.ToString("yyyy-MM-dd HH:mm:ss");
 
             if (hsts) {
-                comments = configFile.CreateComment("  Created by Web.Config Editor v3.0 - " + pstTime +
+                comments = configFile.CreateComment("  Created by Web.Config Editor v3.0 - " + localTime +
                                "   User: " + windowsUserID + "   Version Number: " + versionNumber +
                                 "   Type: Website   SSO: True   SSL: False   HSTS: True  ");
                 hstsAdd_Handler(configFile); //add in HSTS header nodes & values
             }
             else {
-                comments = configFile.CreateComment("  Created by Web.Config Editor v3.0 - " + pstTime +
+                comments = configFile.CreateComment("  Created by Web.Config Editor v3.0 - " + localTime +
                                "   User: " + windowsUserID + "   Version Number: " + versionNumber +
                                 "   Type: Website   SSO: True   SSL: False   HSTS: False  ");
             }
@@ -353,19 +353,19 @@ namespace WebConfigEditor.UI.Desktop {
 
             String windowsUserID = (WindowsIdentity.GetCurrent().Name);
             String currentTime = (DateTime.Now.ToString());
-            string pstTime;
+            string localTime;
             DateTime convertedTime = Convert.ToDateTime(currentTime);
-            pstTime = convertedTime.ToString("yyyy-MM-dd HH:mm:ss");
+            localTime = convertedTime.ToString("yyyy-MM-dd HH:mm:ss");
 
             if (hsts) {
-                comments = configFile.CreateComment("  Created by Web.Config Editor v3.0 - " + pstTime +
+                comments = configFile.CreateComment("  Created by Web.Config Editor v3.0 - " + localTime +
                                "   User: " + windowsUserID + "   Version Number: " + versionNumber +
                                 "   Type: Website   SSO: True   SSL: True   HSTS: True  ");
                 hstsAdd_Handler(configFile); //add in HSTS header nodes & values
             }
 
             else {
-                comments = configFile.CreateComment("  Created by Web.Config Editor v3.0 - " + pstTime +
+                comments = configFile.CreateComment("  Created by Web.Config Editor v3.0 - " + localTime +
                                "   User: " + windowsUserID + "   Version Number: " + versionNumber +
                                 "   Type: Website   SSO: True   SSL: True   HSTS: False  ");
             }
@@ -536,12 +536,12 @@ namespace WebConfigEditor.UI.Desktop {
             //add the date, Windows usename and configuration type
             String windowsUserID = (WindowsIdentity.GetCurrent().Name);
             String currentTime = (DateTime.Now.ToString());
-            string pstTime;
+            string localTime;
             DateTime convertedTime = Convert.ToDateTime(currentTime);
-            pstTime = convertedTime.ToString("yyyy-MM-dd HH:mm:ss");
+            localTime = convertedTime.ToString("yyyy-MM-dd HH:mm:ss");
 
             // This stamp has no version field, unlike the ones for new configs.
-            XmlComment comments = existingAPIConfigFile.CreateComment("  Updated by Web.Config Editor v3.0 - " + pstTime +
+            XmlComment comments = existingAPIConfigFile.CreateComment("  Updated by Web.Config Editor v3.0 - " + localTime +
                             "   User: " + windowsUserID + "   Type: API   SSL: True  ");
 
             existingAPIConfigFile.InsertBefore(comments, node18);
@@ -641,11 +641,11 @@ namespace WebConfigEditor.UI.Desktop {
             //add the date, Windows usename and configuration type
             String windowsUserID = (WindowsIdentity.GetCurrent().Name);
             String currentTime = (DateTime.Now.ToString());
-            string pstTime;
+            string localTime;
             DateTime convertedTime = Convert.ToDateTime(currentTime);
-            pstTime = convertedTime.ToString("yyyy-MM-dd HH:mm:ss");
+            localTime = convertedTime.ToString("yyyy-MM-dd HH:mm:ss");
 
-            XmlComment comments = existingAPIConfigFile.CreateComment("  Updated by Web.Config Editor v3.0 - " + pstTime +
+            XmlComment comments = existingAPIConfigFile.CreateComment("  Updated by Web.Config Editor v3.0 - " + localTime +
                             "   User: " + windowsUserID + "   Type: API   SSL: False  ");
 
             existingAPIConfigFile.InsertBefore(comments, node18);
@@ -743,21 +743,21 @@ namespace WebConfigEditor.UI.Desktop {
             //add the date, Windows usename and configuration type
             String windowsUserID = (WindowsIdentity.GetCurrent().Name);
             String currentTime = (DateTime.Now.ToString());
-            string pstTime;
+            string localTime;
             DateTime convertedTime = Convert.ToDateTime(currentTime);
-            pstTime = convertedTime.ToString("yyyy-MM-dd HH:mm:ss");
+            localTime = convertedTime.ToString("yyyy-MM-dd HH:mm:ss");
 
             XmlComment comments;
 
             //add the date, Windows usename and configuration type
             if (hsts) {
-                comments = existingConfigFile.CreateComment("  Updated by Web.Config Editor v3.0 - " + pstTime +
+                comments = existingConfigFile.CreateComment("  Updated by Web.Config Editor v3.0 - " + localTime +
                                 "   User: " + windowsUserID + "   Type: Website   SSO: False   SSL: True   HSTS: True  ");
 
                 hstsAdd_Handler(existingConfigFile); //add in HSTS header nodes & values
             }
             else {
-                comments = existingConfigFile.CreateComment("  Updated by Web.Config Editor v3.0 - " + pstTime +
+                comments = existingConfigFile.CreateComment("  Updated by Web.Config Editor v3.0 - " + localTime +
                                 "   User: " + windowsUserID + "   Type: Website   SSO: False   SSL: True   HSTS: False  ");
 
                 hstsRemove_Handler(existingConfigFile); //remove HSTS header nodes & values
@@ -922,21 +922,21 @@ namespace WebConfigEditor.UI.Desktop {
             //add the date, Windows usename and configuration type
             String windowsUserID = (WindowsIdentity.GetCurrent().Name);
             String currentTime = (DateTime.Now.ToString());
-            string pstTime;
+            string localTime;
             DateTime convertedTime = Convert.ToDateTime(currentTime);
-            pstTime = convertedTime.ToString("yyyy-MM-dd HH:mm:ss");
+            localTime = convertedTime.ToString("yyyy-MM-dd HH:mm:ss");
 
             XmlComment comments;
 
             //add the date, Windows usename and configuration type
             if (hsts) {
-                comments = existingConfigFile.CreateComment("  Updated by Web.Config Editor v3.0 - " + pstTime +
+                comments = existingConfigFile.CreateComment("  Updated by Web.Config Editor v3.0 - " + localTime +
                                 "   User: " + windowsUserID + "   Type: Website   SSO: True   SSL: False   HSTS: True  ");
                 hstsAdd_Handler(existingConfigFile); //add in HSTS header nodes & values
 
             }
             else {
-                comments = existingConfigFile.CreateComment("  Updated by Web.Config Editor v3.0 - " + pstTime +
+                comments = existingConfigFile.CreateComment("  Updated by Web.Config Editor v3.0 - " + localTime +
                                 "   User: " + windowsUserID + "   Type: Website   SSO: True   SSL: False   HSTS: False  ");
                 hstsRemove_Handler(existingConfigFile); //remove HSTS header nodes & values
             }
@@ -1139,20 +1139,20 @@ namespace WebConfigEditor.UI.Desktop {
             //add the date, Windows usename and configuration type
             String windowsUserID = (WindowsIdentity.GetCurrent().Name);
             String currentTime = (DateTime.Now.ToString());
-            string pstTime;
+            string localTime;
             DateTime convertedTime = Convert.ToDateTime(currentTime);
-            pstTime = convertedTime.ToString("yyyy-MM-dd HH:mm:ss");
+            localTime = convertedTime.ToString("yyyy-MM-dd HH:mm:ss");
 
             XmlComment comments;
 
             //add the date, Windows usename and configuration type
             if (hsts) {
-                comments = existingConfigFile.CreateComment("  Updated by Web.Config Editor v3.0 - " + pstTime +
+                comments = existingConfigFile.CreateComment("  Updated by Web.Config Editor v3.0 - " + localTime +
                                 "   User: " + windowsUserID + "   Type: Website   SSO: True   SSL: True   HSTS: True  ");
                 hstsAdd_Handler(existingConfigFile); //add in HSTS header nodes & values
             }
             else {
-                comments = existingConfigFile.CreateComment("  Updated by Web.Config Editor v3.0 - " + pstTime +
+                comments = existingConfigFile.CreateComment("  Updated by Web.Config Editor v3.0 - " + localTime +
                                 "   User: " + windowsUserID + "   Type: Website   SSO: True   SSL: True   HSTS: False  ");
                 hstsRemove_Handler(existingConfigFile); //remove HSTS header nodes & values
             }
@@ -1350,21 +1350,21 @@ namespace WebConfigEditor.UI.Desktop {
             //add the date, Windows usename and configuration type
             String windowsUserID = (WindowsIdentity.GetCurrent().Name);
             String currentTime = (DateTime.Now.ToString());
-            string pstTime;
+            string localTime;
             DateTime convertedTime = Convert.ToDateTime(currentTime);
-            pstTime = convertedTime.ToString("yyyy-MM-dd HH:mm:ss");
+            localTime = convertedTime.ToString("yyyy-MM-dd HH:mm:ss");
 
             XmlComment comments;
 
             //add the date, Windows usename and configuration type
             if (hsts) {
-                comments = existingConfigFile.CreateComment("  Updated by Web.Config Editor v3.0 - " + pstTime +
+                comments = existingConfigFile.CreateComment("  Updated by Web.Config Editor v3.0 - " + localTime +
                                 "   User: " + windowsUserID + "   Type: Website   SSO: False   SSL: False   HSTS: True  ");
                 hstsAdd_Handler(existingConfigFile); //add in HSTS header nodes & values
 
             }
             else {
-                comments = existingConfigFile.CreateComment("  Updated by Web.Config Editor v3.0 - " + pstTime +
+                comments = existingConfigFile.CreateComment("  Updated by Web.Config Editor v3.0 - " + localTime +
                                 "   User: " + windowsUserID + "   Type: Website   SSO: False   SSL: False   HSTS: False  ");
                 hstsRemove_Handler(existingConfigFile); //remove HSTS header nodes & values
             }
