@@ -308,16 +308,16 @@ namespace WebConfigEditor.UI.Desktop {
             // anonymous users. It is placed right after system.serviceModel, or first under
             // configuration if that element is absent.
             if (node14 == null) {
-                XmlElement tranTop = configFile.CreateElement("location");
-                XmlElement httpSetup = configFile.CreateElement("system.web");
-                XmlElement authentication = configFile.CreateElement("authorization");
-                XmlElement transport = configFile.CreateElement("deny");
-                tranTop.SetAttribute("path", "default.aspx");
-                transport.SetAttribute("users", "?");
-                authentication.AppendChild(transport);
-                httpSetup.AppendChild(authentication);
-                tranTop.AppendChild(httpSetup);
-                node8.InsertAfter(tranTop, node7a);
+                XmlElement location = configFile.CreateElement("location");
+                XmlElement systemWeb = configFile.CreateElement("system.web");
+                XmlElement authorization = configFile.CreateElement("authorization");
+                XmlElement deny = configFile.CreateElement("deny");
+                location.SetAttribute("path", "default.aspx");
+                deny.SetAttribute("users", "?");
+                authorization.AppendChild(deny);
+                systemWeb.AppendChild(authorization);
+                location.AppendChild(systemWeb);
+                node8.InsertAfter(location, node7a);
             }
         }
 
@@ -429,16 +429,16 @@ namespace WebConfigEditor.UI.Desktop {
 
             //if the section does not exist either way, create it
             if (node19 == null) {
-                XmlElement tranTop = configFile.CreateElement("location");
-                XmlElement httpSetup = configFile.CreateElement("system.web");
-                XmlElement auth44 = configFile.CreateElement("authorization");
-                XmlElement authentication = configFile.CreateElement("deny");
-                tranTop.SetAttribute("path", "default.aspx");
-                authentication.SetAttribute("users", "?");
-                auth44.AppendChild(authentication);
-                httpSetup.AppendChild(auth44);
-                tranTop.AppendChild(httpSetup);
-                node22a.InsertAfter(tranTop, node21);
+                XmlElement location = configFile.CreateElement("location");
+                XmlElement systemWeb = configFile.CreateElement("system.web");
+                XmlElement authorization = configFile.CreateElement("authorization");
+                XmlElement deny = configFile.CreateElement("deny");
+                location.SetAttribute("path", "default.aspx");
+                deny.SetAttribute("users", "?");
+                authorization.AppendChild(deny);
+                systemWeb.AppendChild(authorization);
+                location.AppendChild(systemWeb);
+                node22a.InsertAfter(location, node21);
             };
         }
 
@@ -1078,29 +1078,29 @@ namespace WebConfigEditor.UI.Desktop {
 
             //add the default.aspx location, replacing it if present
             if (node24 == null) {
-                XmlElement tranTop = existingConfigFile.CreateElement("location");
-                XmlElement httpSetup = existingConfigFile.CreateElement("system.web");
-                XmlElement authentication = existingConfigFile.CreateElement("authorization");
-                XmlElement transport2 = existingConfigFile.CreateElement("deny");
-                tranTop.SetAttribute("path", "default.aspx");
-                transport2.SetAttribute("users", "?");
-                authentication.AppendChild(transport2);
-                httpSetup.AppendChild(authentication);
-                tranTop.AppendChild(httpSetup);
-                node5.InsertAfter(tranTop, node4);
+                XmlElement location = existingConfigFile.CreateElement("location");
+                XmlElement systemWeb = existingConfigFile.CreateElement("system.web");
+                XmlElement authorization = existingConfigFile.CreateElement("authorization");
+                XmlElement deny = existingConfigFile.CreateElement("deny");
+                location.SetAttribute("path", "default.aspx");
+                deny.SetAttribute("users", "?");
+                authorization.AppendChild(deny);
+                systemWeb.AppendChild(authorization);
+                location.AppendChild(systemWeb);
+                node5.InsertAfter(location, node4);
             }
             else {
                 node5.RemoveChild(node24);
-                XmlElement tranTop = existingConfigFile.CreateElement("location");
-                XmlElement httpSetup = existingConfigFile.CreateElement("system.web");
-                XmlElement authentication = existingConfigFile.CreateElement("authorization");
-                XmlElement transport2 = existingConfigFile.CreateElement("deny");
-                tranTop.SetAttribute("path", "default.aspx");
-                transport2.SetAttribute("users", "?");
-                authentication.AppendChild(transport2);
-                httpSetup.AppendChild(authentication);
-                tranTop.AppendChild(httpSetup);
-                node5.InsertAfter(tranTop, node4);
+                XmlElement location = existingConfigFile.CreateElement("location");
+                XmlElement systemWeb = existingConfigFile.CreateElement("system.web");
+                XmlElement authorization = existingConfigFile.CreateElement("authorization");
+                XmlElement deny = existingConfigFile.CreateElement("deny");
+                location.SetAttribute("path", "default.aspx");
+                deny.SetAttribute("users", "?");
+                authorization.AppendChild(deny);
+                systemWeb.AppendChild(authorization);
+                location.AppendChild(systemWeb);
+                node5.InsertAfter(location, node4);
             }
         }
 
@@ -1292,29 +1292,29 @@ namespace WebConfigEditor.UI.Desktop {
             node14.AppendChild(security);
 
             if (node20 == null) {
-                XmlElement tranTop = existingConfigFile.CreateElement("location");
-                XmlElement httpSetup = existingConfigFile.CreateElement("system.web");
-                XmlElement authentication = existingConfigFile.CreateElement("authorization");
-                XmlElement transport2 = existingConfigFile.CreateElement("deny");
-                tranTop.SetAttribute("path", "default.aspx");
-                transport2.SetAttribute("users", "?");
-                authentication.AppendChild(transport2);
-                httpSetup.AppendChild(authentication);
-                tranTop.AppendChild(httpSetup);
-                node14a.InsertAfter(tranTop, node13);
+                XmlElement location = existingConfigFile.CreateElement("location");
+                XmlElement systemWeb = existingConfigFile.CreateElement("system.web");
+                XmlElement authorization = existingConfigFile.CreateElement("authorization");
+                XmlElement deny = existingConfigFile.CreateElement("deny");
+                location.SetAttribute("path", "default.aspx");
+                deny.SetAttribute("users", "?");
+                authorization.AppendChild(deny);
+                systemWeb.AppendChild(authorization);
+                location.AppendChild(systemWeb);
+                node14a.InsertAfter(location, node13);
             }
             else {
                 node14a.RemoveChild(node20);
-                XmlElement tranTop = existingConfigFile.CreateElement("location");
-                XmlElement httpSetup = existingConfigFile.CreateElement("system.web");
-                XmlElement authentication = existingConfigFile.CreateElement("authorization");
-                XmlElement transport2 = existingConfigFile.CreateElement("deny");
-                tranTop.SetAttribute("path", "default.aspx");
-                transport2.SetAttribute("users", "?");
-                authentication.AppendChild(transport2);
-                httpSetup.AppendChild(authentication);
-                tranTop.AppendChild(httpSetup);
-                node14a.InsertAfter(tranTop, node13);
+                XmlElement location = existingConfigFile.CreateElement("location");
+                XmlElement systemWeb = existingConfigFile.CreateElement("system.web");
+                XmlElement authorization = existingConfigFile.CreateElement("authorization");
+                XmlElement deny = existingConfigFile.CreateElement("deny");
+                location.SetAttribute("path", "default.aspx");
+                deny.SetAttribute("users", "?");
+                authorization.AppendChild(deny);
+                systemWeb.AppendChild(authorization);
+                location.AppendChild(systemWeb);
+                node14a.InsertAfter(location, node13);
             }
         }
 
