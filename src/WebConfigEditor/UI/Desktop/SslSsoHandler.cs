@@ -455,31 +455,31 @@ namespace WebConfigEditor.UI.Desktop {
 
             if (node2 == null) {//if the setting are not found, create them
 
-                XmlElement serviceMetadata = configFile.CreateElement("add");
-                serviceMetadata.SetAttribute("name", "Strict-Transport-Security");
+                XmlElement header = configFile.CreateElement("add");
+                header.SetAttribute("name", "Strict-Transport-Security");
                 // 31536000 seconds is 365 days (365 * 86400). includeSubDomains applies the
                 // HTTPS-only rule to every subdomain as well.
-                serviceMetadata.SetAttribute("value", "max-age=31536000; includeSubDomains");
+                header.SetAttribute("value", "max-age=31536000; includeSubDomains");
 
-                node1.AppendChild(serviceMetadata);
+                node1.AppendChild(header);
             }
 
             if (node3 == null) {//if the setting are not found, create them
 
-                XmlElement serviceMetadata = configFile.CreateElement("add");
-                serviceMetadata.SetAttribute("name", "X-Content-Security-Policy");
-                serviceMetadata.SetAttribute("value", "default-src 'self';");
+                XmlElement header = configFile.CreateElement("add");
+                header.SetAttribute("name", "X-Content-Security-Policy");
+                header.SetAttribute("value", "default-src 'self';");
 
-                node1.AppendChild(serviceMetadata);
+                node1.AppendChild(header);
             }
 
             if (node4 == null) {//if the setting are not found, create them
 
-                XmlElement serviceMetadata = configFile.CreateElement("add");
-                serviceMetadata.SetAttribute("name", "X-XSS-Protection");
-                serviceMetadata.SetAttribute("value", "1; mode=block");
+                XmlElement header = configFile.CreateElement("add");
+                header.SetAttribute("name", "X-XSS-Protection");
+                header.SetAttribute("value", "1; mode=block");
 
-                node1.AppendChild(serviceMetadata);
+                node1.AppendChild(header);
             }
         }
 
