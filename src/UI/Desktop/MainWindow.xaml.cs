@@ -219,7 +219,7 @@ namespace UI.Desktop
 			// keeps only one of the two checked.
 			if (EditExistingRadioButton.IsChecked == true)
 			{
-				var xDocum = new XmlDocument();
+				var xDoc = new XmlDocument();
 				var writer = new WebConfigWriter();
 				var editResult = "Successfully Modified - ";
 				if (string.IsNullOrWhiteSpace(TextBox2.Text))
@@ -255,7 +255,7 @@ namespace UI.Desktop
 						{
 							// A load failure is only reported. The edit below still runs and
 							// reports its own error.
-							xDocum.Load(webConfig);
+							xDoc.Load(webConfig);
 						}
 						catch
 						{
